@@ -572,7 +572,7 @@ namespace Cubicpuzzle
                     Title = Properties.Resources.M_Select,
                     CheckFileExists = true,
                     CheckPathExists = true,
-                    Filter = Properties.Resources.M_Image
+                    Filter = Properties.Resources.E_FILESAVE
                 };
                 if ( false == dlg.ShowDialog () )
                 {
