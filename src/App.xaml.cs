@@ -108,7 +108,7 @@ namespace Cubicpuzzle {
     /// </summary>
     public static void AboutDlg(nint handle) {
       var owner = HwndSource.FromHwnd(handle)?.RootVisual as Window;
-      MsgBox.Show(owner!, $"{Res.AppName2}\nVersion {VerInfo.Version}", Res.AppName,
+      MsgBox.Show(owner, $"{Res.AppName2}\nVersion {VerInfo.Version}", Res.AppName,
         MessageBoxButton.OK, MessageBoxImage.Information);
     }
 

@@ -69,7 +69,6 @@ namespace Cubicpuzzle {
     static Brush Turn(Brush brush, int angle) {
       var turned = brush.Clone();
       turned.RelativeTransform = new RotateTransform(90 * angle, 0.5, 0.5);
-      turned.Freeze();
       return turned;
     }
 

@@ -39,15 +39,16 @@ namespace ControlLibrary {
       return parent ?? LogicalTreeHelper.GetParent(d);
     }
 
-    // CheckValue: the value written in text, or def when the text is empty or does not parse.
+    // CheckValue: the value written in text, or def when the text is empty or does not parse. Numbers are read in
+    // the current culture, as string.Format writes them into the settings file.
 
     public static string CheckValue(string text, string def) => string.IsNullOrEmpty(text) ? def : text;
 
     public static int CheckValue(string text, int def)
-      => int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int value) ? value : def;
+      => int.TryParse(text, NumberStyles.Integer, CultureInfo.CurrentCulture, out int value) ? value : def;
 
     public static double CheckValue(string text, double def)
-      => double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double value) ? value : def;
+      => double.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out double value) ? value : def;
 
     public static bool CheckValue(string text, bool def) => bool.TryParse(text, out bool value) ? value : def;
 
