@@ -117,7 +117,7 @@ namespace Cubicpuzzle {
     }
 
     // The movable sticker numbers of block b.
-    static int[] Stickers(int b) => Enumerable.Range(0, 6).Select(d => BlockFace[b, d]).Where(f => f >= 0 && f < 48).ToArray();
+    internal static int[] Stickers(int b) => Enumerable.Range(0, 6).Select(d => BlockFace[b, d]).Where(f => f >= 0 && f < 48).ToArray();
 
     static int[,] MakeBlockFace() {
       var table = new int[27, 6];
