@@ -118,7 +118,7 @@ namespace Cubicpuzzle {
     public static void UnusedFile(string file) {
       if (string.IsNullOrEmpty(file)) return;
       string path = Path.GetFullPath(file);
-      if (!string.Equals(Path.GetDirectoryName(path), Path.GetFullPath(WorkPath).TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase)) return;
+      if (!string.Equals(Path.GetDirectoryName(path), WorkPath, StringComparison.OrdinalIgnoreCase)) return;
       if (!Regex.IsMatch(Path.GetFileName(path), @"^ClipImage\d+\.png$", RegexOptions.IgnoreCase)) return;
       try { File.Delete(path); } catch (IOException) { } catch (UnauthorizedAccessException) { }
     }
