@@ -72,8 +72,9 @@ namespace Cubicpuzzle {
           wallpaper.Show();
           break;
         case 'c':
-          new SettingDlg().Show();
-          break;
+          // The dialog is the main window: when it closes the program ends, and nothing else starts.
+          new SettingDlg().ShowDialog();
+          return;
         default:
           isWinMode = true;
           new MainWindow().Show();

@@ -37,7 +37,8 @@ namespace Cubicpuzzle {
       InitializeComponent();
       if (App.NoFrame || App.isSaver || App.isPreview) {
         WindowStyle = WindowStyle.None;
-        AllowsTransparency = true;
+        // A layered child window is not drawn in the preview, so only that mode stays opaque.
+        AllowsTransparency = App.isWallpaper || !App.isPreview;
       }
       Background = new SolidColorBrush(BackColor);
 
