@@ -201,8 +201,8 @@ namespace Cubicpuzzle
             Closing += new System.ComponentModel.CancelEventHandler ( (s,e)=>
             {
                 // CustomImage and MyImageData for this face are written while the user browses, so
-                // a false result (closing without OK) puts both back. Any other result keeps them.
-                if( false == DialogResult )
+                // closing without OK puts both back. DialogResult is still unset here on such a close.
+                if( true != DialogResult )
                 {
                     setDlg.CustomImage[ButtonNo] = CustomImage;
                     setDlg.MyImageData[ButtonNo] = BeforImage;

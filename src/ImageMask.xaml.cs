@@ -20,7 +20,7 @@ namespace Cubicpuzzle {
     private IntPtr Handle => new WindowInteropHelper(this).Handle;
     private ColorTheme _Theme = new ColorTheme();
 
-    public System.Windows.Media.Color Mask { get; private set; } = Colors.Transparent;
+    public System.Windows.Media.Color Mask { get; private set; }
 
     private ImageData BeforImage;
 
@@ -34,6 +34,8 @@ namespace Cubicpuzzle {
       MouseLeftButtonDown += (s, e) => { DragMove(); };
       // A copy of the current image is kept so Cancel can restore it on close.
       BeforImage = new ImageData(_Parent.AfterImage);
+      // OK without a pick keeps the picture's own mask.
+      Mask = _Parent.AfterImage.Mask;
       face.Fill = Cube.MakeImageBrush(_Parent.ImageNo, Colors.Transparent, BeforImage);
       this.btnReset.IsEnabled = Colors.Transparent != _Parent.AfterImage.Mask;
       dropImg.Source = FindResource("Dropper1") as BitmapImage;
@@ -43,9 +45,9 @@ namespace Cubicpuzzle {
         MyCursor.SetNormalCursor(_normalCursor);
         Win32API.DestroyCursor(_droppeCursor);
         _mouseHook.Dispose();
-        // DialogResult stays false unless OK set it, so closing any other way restores the saved
+        // DialogResult is true only when OK set it, so closing any other way restores the saved
         // image in both the parent and its settings slot.
-        if(false==DialogResult) {
+        if(true!=DialogResult) {
           _Parent.setDlg.MyImageData[_Parent.ButtonNo]= _Parent.AfterImage= BeforImage;
         }
       };

@@ -300,7 +300,7 @@ namespace Cubicpuzzle.Properties
               if (reader.NodeType == XmlNodeType.EndElement) continue;
               ReadImages(reader); break;
             case "MRUFiles": // MRU XML
-              if (reader.NodeType == XmlNodeType.EndElement) continue;
+              if (reader.IsEmptyElement) continue;
               while (reader.Read())
               {
                 if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "MRUFiles")
