@@ -7,8 +7,7 @@ namespace Cubicpuzzle.Tests {
   /// </summary>
   public class SolverTests {
     static bool LayerHome(Cube c, int z) =>
-      Enumerable.Range(z * 9, 9).All(b => Enumerable.Range(0, 6).Select(d => Cube.BlockFace[b, d])
-        .Where(f => f >= 0 && f < 48).All(f => c.FaceColor(f) == f / 8));
+      Enumerable.Range(z * 9, 9).SelectMany(Cube.Stickers).All(f => c.FaceColor(f) == f / 8);
 
     [Fact]
     public void SolvedCubeNeedsNoTurns() {
