@@ -543,19 +543,17 @@ namespace Cubicpuzzle
             setDlg.CustomImage[ButtonNo] = ImageNo;
             AfterImage.Set ( file, Colors.Transparent );
             UpdateImage ();
-            // With Ctrl, the mask dialog also moves the image to the front of the history.
-            // Otherwise the file is added to the front only if it is not already there.
+            // With Ctrl, the mask dialog's OK also moves the image to the front of the history.
+            // The file is then added to the front only if it is not already there, so a cancelled
+            // mask dialog still leaves it in the history.
             if( picker )
             {
                 UpdateImageMask ();
             }
-            else
+            int index = vImageList.FindIndex ( item => item.Equals ( AfterImage ) );
+            if ( 0 > index )
             {
-                int index = vImageList.FindIndex ( item => item.Equals ( AfterImage ) );
-                if ( 0 > index )
-                {
-                    vImageList.Insert ( 0, new ImageData ( AfterImage ) );
-                }
+                vImageList.Insert ( 0, new ImageData ( AfterImage ) );
             }
             imageBtn.ToolTip = ( 22 <= ImageNo ) ? Properties.Resources.T_Mask : Properties.Resources.T_Selpat;
         }

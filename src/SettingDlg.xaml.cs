@@ -347,12 +347,13 @@ namespace Cubicpuzzle
 			// 音声用面名称
 			bool change = false;
 			// Each voice command must be renamed before the old saved name is overwritten below.
-			// Find renames only the first command with that name.
+			// The command is looked up by its side too, so a name another face had a moment ago, as
+			// in a swap, does not pick that face's command.
 			for (int i = 0; i < 6; i++)
 				{
 				if (Properties.Settings.Default.FaceName[i] != FaceName[i])
 					{
-					var data = App.VListen.Commands.Find( d => d.Voice == Properties.Settings.Default.FaceName[i] );
+					var data = App.VListen.Commands.Find( d => d.Voice == Properties.Settings.Default.FaceName[i] && d.Side == i );
 					if (data != null)
 						{
 						data.Voice = FaceName[i];

@@ -183,9 +183,12 @@ namespace Cubicpuzzle.Properties
       //
       string strFile = Path.Combine(App.WorkPath, _strFileName);
       // A missing or malformed file lands in the catch. Only the face names get defaults there,
-      // and the upgrade steps and BackColor assignment below are skipped.
+      // and the upgrade steps and BackColor assignment below are skipped. The file's time is
+      // taken first, so SaveSetting can still replace a malformed file.
       try
       { // as XML format
+        // update last save time
+        SettingTime = File.GetLastWriteTime(strFile);
         using (XmlReader reader = XmlReader.Create(strFile))
         {
           // The first element is the Settings root. GetSettings then reads up to its end tag, so
@@ -198,9 +201,6 @@ namespace Cubicpuzzle.Properties
             }
           }
         }
-        //
-        // update last save time
-        SettingTime = File.GetLastWriteTime(strFile);
       }
       catch
       {
