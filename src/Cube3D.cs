@@ -145,10 +145,10 @@ namespace Cubicpuzzle {
       // Block3D may leave BlockFaceArray null; such blocks are still added to Children so that
       // child index i stays block number i, which the face lookup below depends on.
       for (int i = 0; i < 27; i++) {
-        var g = new Block3D(this, i, -1, 0);
-        Children.Add(g);
-        if (g.BlockFaceArray == null) { continue; }
-        foreach (var bface in g.BlockFaceArray) {
+        var block = new Block3D(this, i, -1, 0);
+        Children.Add(block);
+        if (block.BlockFaceArray == null) { continue; }
+        foreach (var bface in block.BlockFaceArray) {
           // FaceNo 0 to 47 are the movable stickers; 48 to 53 map to the six fixed centre faces,
           // and any other number is dropped.
           if (0 <= bface.FaceNo && bface.FaceNo < 48) {
@@ -187,9 +187,9 @@ namespace Cubicpuzzle {
         if (Marks[i] >= 0) {
           // Mark blocks go after the 27 cube blocks, so Children indices 0 to 26 keep meaning
           // block numbers.
-          var g = new Block3D(this,Marks[i],color,i);
-          this.Children.Add(g);
-          RotateMarkArray[i] = g;
+          var mark = new Block3D(this,Marks[i],color,i);
+          this.Children.Add(mark);
+          RotateMarkArray[i] = mark;
         }
       }
     }
@@ -199,8 +199,8 @@ namespace Cubicpuzzle {
     /// </summary>
     public void ClearMark() {
       for (int i = 0; i < 3; i++) {
-        var g= RotateMarkArray[i];
-        if (g != null) { this.Children.Remove(g); }
+        var mark= RotateMarkArray[i];
+        if (mark != null) { this.Children.Remove(mark); }
         RotateMarkArray[i] = null;
       }
     }
@@ -208,12 +208,12 @@ namespace Cubicpuzzle {
     public void SetColorOfAllFaces()
     {
       for (int i = 0; i < 48; i++){
-        int Color = this.Cube.FaceColor(i);
-        int CurrentAngle= this.Cube.FaceAngle(i);
+        int color = this.Cube.FaceColor(i);
+        int angle= this.Cube.FaceAngle(i);
         // Only faces whose colour or angle differ are rebuilt, so an unchanged cube costs no
         // material updates.
-        if (MovableFaceArray[i].CurrentColor != Color || MovableFaceArray[i].CurrentAngle != CurrentAngle) {
-          MovableFaceArray[i].ChangeColor(Color,CurrentAngle, false);
+        if (MovableFaceArray[i].CurrentColor != color || MovableFaceArray[i].CurrentAngle != angle) {
+          MovableFaceArray[i].ChangeColor(color,angle, false);
         }
       }
     }
@@ -228,9 +228,9 @@ namespace Cubicpuzzle {
     public void SetColorOfAllBlock()
     {
       for (int i = 0; i < 48; i++) {
-        int Color = this.Cube.FaceColor(i);
-        int CurrentAngle = this.Cube.FaceAngle(i);
-        MovableFaceArray[i].ChangeColor(Color, CurrentAngle, false);
+        int color = this.Cube.FaceColor(i);
+        int angle = this.Cube.FaceAngle(i);
+        MovableFaceArray[i].ChangeColor(color, angle, false);
       }
       for (int i = 0; i < 6; i++) {
         int angle=this.Cube.GetCenterSlope(i);
@@ -243,9 +243,9 @@ namespace Cubicpuzzle {
     {
       for (int i = 0; i < 48; i++)
       {
-        int Color = this.Cube.FaceColor(i);
+        int color = this.Cube.FaceColor(i);
         if (MovableFaceArray[i].CurrentAngle != 0) {
-          MovableFaceArray[i].ChangeColor(Color, 0, false);
+          MovableFaceArray[i].ChangeColor(color, 0, false);
         }
       }
       for (int i = 0; i < 6; i++) {
@@ -260,9 +260,9 @@ namespace Cubicpuzzle {
     public void SetColorOfCenterFace(int code)
     {
       // Code holds three values per face, so code 7 gives face 2.
-      int pos= code / 3;
-      int angle = this.Cube.GetCenterSlope(pos);
-      FixedFaceArray[pos].ChangeColor(pos, angle, pos == 0);
+      int side= code / 3;
+      int angle = this.Cube.GetCenterSlope(side);
+      FixedFaceArray[side].ChangeColor(side, angle, side == 0);
     }
 
     public void SetMaterial() {

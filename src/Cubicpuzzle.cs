@@ -649,11 +649,11 @@ namespace Cubicpuzzle
             byte[] bytes = memoryStream.ToArray ();
             // Byte 14 of a DIB is the low byte of the header's bits-per-pixel field. Less than 32
             // means there is no alpha channel, so the image is converted to Bgr32.
-            bool alpha = ( bytes[14] < 32 );
+            bool noAlpha = ( bytes[14] < 32 );
             BitmapSource bitmapSource = Clipboard.GetImage ();
 
             // ExcelかDocxのイメージか？ あるいは32bpp未満は変換する
-            if ( alpha || IsExcel () )
+            if ( noAlpha || IsExcel () )
             {
                 return new FormatConvertedBitmap ( bitmapSource, PixelFormats.Bgr32, null, 0 );
             }
@@ -847,20 +847,20 @@ namespace Cubicpuzzle
                 button.ToolTip = face + "\n(" + name + ")";
             }
         }
-        public ButtonData ( Button btn, Color col, string nem, string fce )
+        public ButtonData ( Button btn, Color col, string name, string face )
         {
             button = btn;
             color  = col;
             // face must be set before Name, because the Name setter builds the tooltip from it.
-            face   = fce;
-            Name   = nem;
+            this.face = face;
+            Name   = name;
 
             SetColor ( button, color );
         }
-        public void SetColor ( Button buttn, Color color )
+        public void SetColor ( Button btn, Color color )
         {
-            buttn.Foreground = new SolidColorBrush(ColorCheck.chooseTextColor(color));
-            buttn.Background = new SolidColorBrush(color);
+            btn.Foreground = new SolidColorBrush(ColorCheck.chooseTextColor(color));
+            btn.Background = new SolidColorBrush(color);
         }
         public void Set ( Color color, string name )
         {

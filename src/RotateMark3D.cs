@@ -29,13 +29,13 @@ namespace Cubicpuzzle {
       var v_point0 = System.Windows.Media.Media3D.Point3D.Add(origPoints[1], System.Windows.Media.Media3D.Vector3D.Multiply(0.04, v_diff));
       var v_point1 = System.Windows.Media.Media3D.Point3D.Add(origPoints[1], System.Windows.Media.Media3D.Vector3D.Multiply(0.96, v_diff));
 
-      var face = System.Windows.Application.Current.MainWindow as MainWindow;
-      var material = new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new System.Uri($"{Cube.PackApp}{MarkFiles[rotate % 3]}")));
+      var main = System.Windows.Application.Current.MainWindow as MainWindow;
+      var brush = new System.Windows.Media.ImageBrush(new System.Windows.Media.Imaging.BitmapImage(new System.Uri($"{Cube.PackApp}{MarkFiles[rotate % 3]}")));
       // Turned around the image center so it stays on the face.
-      material.Transform = new System.Windows.Media.RotateTransform(face.MarkRotete(faceColor), 0.5, 0.5);
+      brush.Transform = new System.Windows.Media.RotateTransform(main.MarkRotete(faceColor), 0.5, 0.5);
 
       // Corner order matches texture coordinates (0,0), (1,0), (1,1), (0,1).
-      block.Children.Add(CreateMesh(h_point0, v_point1, h_point1, v_point0, new System.Windows.Media.Media3D.DiffuseMaterial(material)));
+      block.Children.Add(CreateMesh(h_point0, v_point1, h_point1, v_point0, new System.Windows.Media.Media3D.DiffuseMaterial(brush)));
     }
 
     System.Windows.Media.Media3D.ModelVisual3D CreateMesh(
