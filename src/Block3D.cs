@@ -16,9 +16,9 @@ namespace Cubicpuzzle {
       if (13 == blockNo) return;      // 中心ブロックのスキップ
 
       // Base-3 digits give x, y and z, so block 5 sits at 0.55, -0.5, -1.55.
-      OrigX = -1.55 + (blockNo % 3) * 1.05;
-      OrigY = -1.55 + (blockNo / 3 % 3) * 1.05;
-      OrigZ = -1.55 + (blockNo / 9) * 1.05;
+      OrigX = -Cube3D.HalfCubeWidth + (blockNo % 3) * 1.05;
+      OrigY = -Cube3D.HalfCubeWidth + (blockNo / 3 % 3) * 1.05;
+      OrigZ = -Cube3D.HalfCubeWidth + (blockNo / 9) * 1.05;
 
       if (color < 0) BlockFaceArray = new BlockFace3D[6];
 

@@ -41,7 +41,7 @@ namespace Cubicpuzzle {
     }
 
     const int MarkPattern = 21;
-    const int AddTile = 99;
+    public const int AddTile = 99;
 
     static Brush[][]? _faceBrush;
     static Brush[]? _markBrush;

@@ -101,9 +101,9 @@ namespace Cubicpuzzle
         public ImageList ( int no )
         {
             Index = no;
-            // 99 makes the add tile and any negative number the plain tile. Other numbers index
-            // Cube.ImageFile, and an out-of-range number leaves MyImageData null.
-            if( 99 == no )
+            // Cube.AddTile makes the add tile and any negative number the plain tile. Other
+            // numbers index Cube.ImageFile, and an out-of-range number leaves MyImageData null.
+            if( Cube.AddTile == no )
             {
                 MyImageData = new ImageData ( string.Empty, Colors.Transparent, Properties.Resources.T_Add );
                 return;
@@ -248,7 +248,7 @@ namespace Cubicpuzzle
                 {
                     return ImageNo == n.Index;
                 }
-                else if ( 99 == n.Index )   // 追加ボタン
+                else if ( Cube.AddTile == n.Index )   // 追加ボタン
                 {
                     return false;
                 }
@@ -277,7 +277,7 @@ namespace Cubicpuzzle
             }
 
             // The add tile is always last.
-            imageProps.Add ( new ImageList ( 99 ) );
+            imageProps.Add ( new ImageList ( Cube.AddTile ) );
         }
         protected override void OnKeyDown ( KeyEventArgs e )
         {
@@ -508,7 +508,7 @@ namespace Cubicpuzzle
 
             int index = imageList.SelectedIndex;
             int no = ( index < 0 ) ? -1 : imageProps[index].Index;
-            if( 99 == no )
+            if( Cube.AddTile == no )
             {
                 // The popup is already closed, so this reset is ignored. It lets the add tile be
                 // picked again next time.
@@ -744,7 +744,7 @@ namespace Cubicpuzzle
 
             // Only history images can be deleted. The add tile and built-in patterns hide the
             // menu.
-            if ( 99 == data.Index )
+            if ( Cube.AddTile == data.Index )
             {
                 menu.Visibility = Visibility.Hidden;
             }
