@@ -524,8 +524,7 @@ namespace Cubicpuzzle
                 // AfterImage by content, because AfterImage is shared with setDlg.
                 ImageNo = 22 + ButtonNo;
                 setDlg.CustomImage[ButtonNo] = ImageNo;
-                ImageData data = imageProps[index].MyImageData;
-                AfterImage.Copy( data );
+                AfterImage.Copy( imageProps[index].MyImageData );
             }
             UpdateImage ();
             imageBtn.ToolTip = ( 22 <= ImageNo ) ? Properties.Resources.T_Mask : Properties.Resources.T_Selpat;

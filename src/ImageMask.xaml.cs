@@ -94,7 +94,7 @@ namespace Cubicpuzzle {
     private void mouseHook_MouseHooked(object sender, MouseHookedEventArgs e) {
       if (!_Piking) { return; }
       // The click that ends picking is cancelled so it does not reach the window under the cursor.
-      if ((int)e.Message == 0x201) {// WM_LBUTTONDOWN
+      if (e.Message == 0x201) {// WM_LBUTTONDOWN
         _Piking = false;
         e.Cancel = true;
         pickBtn.ToolTip = Properties.Resources.T_PickStart;
@@ -108,7 +108,7 @@ namespace Cubicpuzzle {
         _Parent.AfterImage.Set(Mask);
         face.Fill = Cube.MakeImageBrush(_Parent.ImageNo, Colors.Transparent, _Parent.AfterImage);
         this.btnReset.IsEnabled = true;
-      } else if ((int)e.Message == 0x200) {// WM_MOUSEMOVE
+      } else if (e.Message == 0x200) {// WM_MOUSEMOVE
         // Screen coordinates from the hook are read as device pixels, so the colour comes from
         // anywhere on screen.
         Mask = GetPixelColor(e.Point.X, e.Point.Y);

@@ -58,12 +58,10 @@ namespace Cubicpuzzle {
         new System.Windows.Point(0, 1),
       ]);
 
-      var visual3d = new System.Windows.Media.Media3D.ModelVisual3D()
+      return new System.Windows.Media.Media3D.ModelVisual3D()
       {
         Content = new System.Windows.Media.Media3D.GeometryModel3D(mesh, material)
       };
-
-      return visual3d;
     }
   }
 }

@@ -116,7 +116,7 @@ namespace Cubicpuzzle
 			}
 
 		private void Move_Click(object sender, RoutedEventArgs e)
-			=> Win32API.SendMessage( Handle, 0x0112, (nint)0xf010, 0 );	// WM_SYSCOMMAND(SC_MOVE)
+			=> Win32API.SendMessage( Handle, 0x0112, 0xf010, 0 );	// WM_SYSCOMMAND(SC_MOVE)
 
 		private void Version_Click(object sender, RoutedEventArgs e)
 			=> App.AboutDlg( Handle );
